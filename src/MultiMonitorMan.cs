@@ -462,6 +462,11 @@ namespace DllMultiMonitorMan
         /// <param name="ResObj"></param>
         private void SendResponse(RequestObj ResObj)
         {
+            // AcceptInput으로 연결된 매니저들에게 응답을 돌려준다.
+            foreach (IManInputSink InputSink in m_lstInputSink)
+            {
+                InputSink.m_Input.OnResponse(ResObj);
+            }
         }
        
         /// <summary>
