@@ -21,6 +21,13 @@ namespace DllMultiMonitorMan.Tests
             return viewers.Select(viewer => viewer.xScreen.Controls.Count).ToArray();
         }
 
+        void AssertTile1OfTheFirstViewerSelected(FormMultipleMonitor firstViewer)
+        {
+            Assert.True(firstViewer.xScreen.bSelectedScreen);
+            Assert.Equal(2u, m_Man.m_nSelectedScreenID);
+            Assert.Equal(1u, m_Man.m_nSelectedTileID);
+        }
+
         [Fact]
         public void Job4_OpensCentredViewersOnScreens2To4AndRepliesWithThem()
         {
@@ -63,9 +70,7 @@ namespace DllMultiMonitorMan.Tests
             Event(EVENT_TYPE.MULTI_MONITOR, SUB_EVENT_TYPE.MULTI_MONITOR_ARRANGE, -1, 3);
             Assert.Equal(new[] { 2, 4 }, ScreenIDs(Viewers()));
             Assert.True(viewers[1].IsDisposed);
-            Assert.True(viewers[0].xScreen.bSelectedScreen);
-            Assert.Equal(2u, m_Man.m_nSelectedScreenID);
-            Assert.Equal(1u, m_Man.m_nSelectedTileID);
+            AssertTile1OfTheFirstViewerSelected(viewers[0]);
         }
 
         [Fact]
@@ -91,9 +96,7 @@ namespace DllMultiMonitorMan.Tests
             Assert.Equal(viewers, Viewers());
 
             Event(EVENT_TYPE.SHOW_VIEWER, data: new ShowViewer { m_bShow = false, m_nManType = MAN_TYPE.UI_MAN });
-            Assert.True(viewers[0].xScreen.bSelectedScreen);
-            Assert.Equal(2u, m_Man.m_nSelectedScreenID);
-            Assert.Equal(1u, m_Man.m_nSelectedTileID);
+            AssertTile1OfTheFirstViewerSelected(viewers[0]);
         }
 
         [Fact]
