@@ -657,7 +657,8 @@ namespace DllMultiMonitorMan
                     }
                 }
             }
-            else if (EvtObj.m_nSubCommand == SUB_EVENT_TYPE.UPDATE_USER)
+            // Runs after the branch above, so the viewers get the new group and the permission is read again.
+            if (EvtObj.m_nSubCommand == SUB_EVENT_TYPE.UPDATE_USER)
             {
                 UserGroup updateGroup = EvtObj.m_lstData[0] as UserGroup; // 업데이트된 유저
 

@@ -1,9 +1,11 @@
 using System.Linq;
 using System.Threading;
 using System.Drawing;
+using System.Reflection;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.IManager;
+using CommonMultiMonitor;
 using Xunit;
 
 namespace DllMultiMonitorMan.Tests
@@ -106,6 +108,7 @@ namespace DllMultiMonitorMan.Tests
             Assert.Equal(LANGUAGE_TYPE.KOREAN, Field<LANGUAGE_TYPE>("m_nCurLanguageType"));
 
             Login("admin");
+            FormMultipleMonitor viewer = Arrange(1)[0];
             UserGroup other = new UserGroup { Uuid = "guest" };
             Event(EVENT_TYPE.UPDATE_OBJECT, SUB_EVENT_TYPE.UPDATE_USER, data: other);
             Assert.Equal("admin", Field<UserGroup>("CurrentUserGroup").Uuid);
@@ -113,6 +116,8 @@ namespace DllMultiMonitorMan.Tests
             UserGroup changed = new UserGroup { Uuid = "admin", m_nPermission = USER_CAP.PLAYBACK };
             Event(EVENT_TYPE.UPDATE_OBJECT, SUB_EVENT_TYPE.UPDATE_USER, data: changed);
             Assert.Same(changed, Field<UserGroup>("CurrentUserGroup"));
+            Assert.Equal(USER_CAP.PLAYBACK, Field<USER_CAP>("m_UserCap"));
+            Assert.Same(changed, typeof(FormMultipleMonitor).GetField("m_UserGroup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer));
         }
 
         [Fact]
