@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading;
 using System.Drawing;
-using System.Reflection;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.IManager;
@@ -117,7 +116,7 @@ namespace DllMultiMonitorMan.Tests
             Event(EVENT_TYPE.UPDATE_OBJECT, SUB_EVENT_TYPE.UPDATE_USER, data: changed);
             Assert.Same(changed, Field<UserGroup>("CurrentUserGroup"));
             Assert.Equal(USER_CAP.PLAYBACK, Field<USER_CAP>("m_UserCap"));
-            Assert.Same(changed, typeof(FormMultipleMonitor).GetField("m_UserGroup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer));
+            Assert.Same(changed, Field<UserGroup>("m_UserGroup", viewer));
         }
 
         [Fact]

@@ -159,9 +159,13 @@ namespace DllMultiMonitorMan.Tests
             return Viewers();
         }
 
-        protected T Field<T>(string strName)
+        /// <summary>
+        /// A private field of the manager, or of another object given as owner.
+        /// </summary>
+        protected T Field<T>(string strName, object owner = null)
         {
-            return (T)typeof(MultiMonitorMan).GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_Man);
+            owner = owner ?? m_Man;
+            return (T)owner.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         protected static bool WaitFor(Func<bool> condition)
