@@ -36,7 +36,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job1_MessagesFromAnotherThreadAreHandledOnTheFormThreadWhileTheServiceRuns()
+        public void MessagesFromAnotherThreadAreHandledOnTheFormThreadWhileTheServiceRuns()
         {
             m_LiveViewer.m_Input.OnEvent(LoginEvent());
             Assert.True(WaitFor(() => Requests(REQ_TYPE.REQ_GET_OBJECT).Length == 1));
@@ -65,7 +65,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job2_LoginKeepsTheUserAsksForObjectsAndLiftsThePause()
+        public void LoginKeepsTheUserAsksForObjectsAndLiftsThePause()
         {
             Event(EVENT_TYPE.DISCONNECT);
             Login("operators", USER_CAP.PTZ, "secret");
@@ -82,7 +82,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job3_LogoutClosesTheViewersFreesTheirScreensAndIgnoresAllButLogin()
+        public void LogoutClosesTheViewersFreesTheirScreensAndIgnoresAllButLogin()
         {
             Login();
             var viewers = Arrange(2);
@@ -99,7 +99,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job9_UpdateObjectKeepsTheLanguageAndReplacesOnlyTheLoggedInGroup()
+        public void UpdateObjectKeepsTheLanguageAndReplacesOnlyTheLoggedInGroup()
         {
             SystemInfo sysInfo = MakeSystemInfo(16, 9, 4);
             sysInfo.m_nLanguage = LANGUAGE_TYPE.KOREAN;
@@ -120,7 +120,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job11_LcdAllOffStopsTheSound()
+        public void LcdAllOffStopsTheSound()
         {
             Win32API.PlaySound("alarm.wav", System.IntPtr.Zero, Win32API.PlaySoundFlags.SND_SYNC);
             Event(EVENT_TYPE.LCD_ALLOFF);
@@ -128,7 +128,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job16_RequestsOfJoinedManagersGoToLiveViewerThroughThisManager()
+        public void RequestsOfJoinedManagersGoToLiveViewerThroughThisManager()
         {
             IManInput joinedInput = new IManInput { m_nManType = MAN_TYPE.UI_MAN, m_nDestManType = MAN_TYPE.MULTI_MONITOR, m_BaseMan = new JoinedMan() };
             m_Man.AcceptInput(joinedInput);

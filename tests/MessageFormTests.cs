@@ -31,7 +31,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job13_RecordStopOnALargeTileWhileRecordingAviShowsOneWarning()
+        public void RecordStopOnALargeTileWhileRecordingAviShowsOneWarning()
         {
             OpenAviTile(1920, 1080);
             RecordStop();
@@ -64,7 +64,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job15_RecordingOvertimeShowsTheDiskFullWarning()
+        public void RecordingOvertimeShowsTheDiskFullWarning()
         {
             Reply(REQ_TYPE.INF_STATUS, RES_CODE.ERR_RECORDING_DEVICE_OVERTIME, 2, 1);
             Reply(REQ_TYPE.INF_RECORD_STATUS, RES_CODE.ERR_RECORDING_DEVICE_OVERTIME, 2, 1);
@@ -72,7 +72,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job4_LowMemoryShowsOneWarningAndCreatesNothing()
+        public void LowMemoryShowsOneWarningAndCreatesNothing()
         {
             CommUtil.m_nMinFreeMemory = ulong.MaxValue;
             Event(EVENT_TYPE.MULTI_MONITOR, SUB_EVENT_TYPE.MULTI_MONITOR_ARRANGE, 2);

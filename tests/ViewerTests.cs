@@ -29,7 +29,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job4_OpensCentredViewersOnScreens2To4AndRepliesWithThem()
+        public void OpensCentredViewersOnScreens2To4AndRepliesWithThem()
         {
             var viewers = Arrange(3);
             Assert.Equal(SUB_REQ_TYPE.MULTI_MONITOR_ARRANGE, Requests(REQ_TYPE.MULTI_MONITOR).Single().m_nSubCommand);
@@ -47,7 +47,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job5_ALargerCountAddsViewersAndASmallerOneClosesFromTheEnd()
+        public void ALargerCountAddsViewersAndASmallerOneClosesFromTheEnd()
         {
             Arrange(1);
             var viewers = Arrange(3);
@@ -61,7 +61,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job6_ClosingOneViewerMovesTheSelectionToTheFirstLeft()
+        public void ClosingOneViewerMovesTheSelectionToTheFirstLeft()
         {
             var viewers = Arrange(3);
             Ui(() => { viewers[1].xScreen.SelectTileWithTileID(2); return 0; });
@@ -74,7 +74,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job7_CloseAllRepliesWithTheEmptyArray()
+        public void CloseAllRepliesWithTheEmptyArray()
         {
             var viewers = Arrange(2);
             Assert.Empty(Arrange(0));
@@ -88,7 +88,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job8_ShowSendsTheArrayAgainAndHideByUiManSelectsTheFirstTile()
+        public void ShowSendsTheArrayAgainAndHideByUiManSelectsTheFirstTile()
         {
             var viewers = Arrange(2);
             Event(EVENT_TYPE.SHOW_VIEWER, data: new ShowViewer { m_bShow = true });
@@ -100,7 +100,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job10_SequenceStopClosesTheMediaOfEveryViewer()
+        public void SequenceStopClosesTheMediaOfEveryViewer()
         {
             var viewers = Arrange(2);
             Reply(REQ_TYPE.REQ_MEDIA_OPEN, RES_CODE.SUCCESS, 2, 1, new Size(640, 480));
@@ -116,7 +116,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job12_TileSelectionEnablesOnlyTheSelectedViewersMenuByItsState()
+        public void TileSelectionEnablesOnlyTheSelectedViewersMenuByItsState()
         {
             var viewers = Arrange(2);
             Ui(() => { viewers[0].xScreen.SelectTileWithTileID(1); return 0; });
@@ -141,7 +141,7 @@ namespace DllMultiMonitorMan.Tests
         }
 
         [Fact]
-        public void Job14_RepliesLandOnTheirScreens()
+        public void RepliesLandOnTheirScreens()
         {
             var viewers = Arrange(2);
             var status = new Dictionary<uint, TileStatus>();
