@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CommonLib;
 using LogLib;
 
 namespace CommonMessageForms
@@ -25,7 +26,7 @@ namespace CommonMessageForms
         /// </summary>
         public void Show(ref OneBtnForm form, LogCode nLogCode)
         {
-            LogManager.OutputDebugString(0, this, "[DIALOG] " + nLogCode);
+            LogManager.OutputDebugString((uint)SERVICE_TYPE.LIVE_VIEWER, this, "[DIALOG] " + nLogCode);
             OneBtnForm openForm;
             if (m_dicDialog.TryGetValue(nLogCode, out openForm) && !openForm.IsDisposed && openForm.Visible)
             {
