@@ -375,7 +375,7 @@ namespace DllMultiMonitorMan
             {
                 if (ResObj.m_lstData[dnIter].GetType() == typeof(UserGroup))
                 {
-                    UserGroup userGroup = ((ResObj.m_lstData[dnIter] as UserGroup));
+                    UserGroup userGroup = ResObj.m_lstData[dnIter] as UserGroup;
                     if (userGroup != null)
                     {
                         CurrentUserCap = userGroup.m_nPermission;
@@ -446,7 +446,7 @@ namespace DllMultiMonitorMan
             SendResponse(ResObj);
             for (int dnIter = 0; dnIter < m_frmMonitor.Length; dnIter++)
             {
-                ((BaseFormMan)this.m_frmMonitor[dnIter]).OnResponse(ResObj);
+                this.m_frmMonitor[dnIter].OnResponse(ResObj);
             }
 
             XScreen xScreen = GetXScreen(ResObj.m_nScreenID);
@@ -525,7 +525,7 @@ namespace DllMultiMonitorMan
             // SS_RESTART so later events pass again.
             if (m_nStatus == SERVICE_STATUS.SS_PAUSE && EvtObj.m_nCommand != EVENT_TYPE.LOGIN)
             {
-                return 0;//로그아웃 상태에서는 로그인 이벤트만 처리함.
+                return (int)RES_CODE.SUCCESS;//로그아웃 상태에서는 로그인 이벤트만 처리함.
             }
             if (m_frmMonitor != null)
             {
@@ -644,16 +644,16 @@ namespace DllMultiMonitorMan
             }
             else if(EvtObj.m_nSubCommand == SUB_EVENT_TYPE.UPDATE_USER)
             {
-                UserGroup delGroup = EvtObj.m_lstData[0] as UserGroup; // 변경된 유저
+                UserGroup changedGroup = EvtObj.m_lstData[0] as UserGroup; // 변경된 유저
 
                 // Replaces the stored group only when the event is about the user who is logged
                 // in; CurrentUserGroup must already be set by a login.
-                if (delGroup != null && CurrentUserGroup.Uuid == delGroup.Uuid) // 로그인된 유저가 변경된 유저와 같을 때
+                if (changedGroup != null && CurrentUserGroup.Uuid == changedGroup.Uuid) // 로그인된 유저가 변경된 유저와 같을 때
                 {
                     lock (CurrentUserGroup)
                     {
-                        CurrentUserGroup = delGroup;
-                        CurrentUserCap = delGroup.m_nPermission;
+                        CurrentUserGroup = changedGroup;
+                        CurrentUserCap = changedGroup.m_nPermission;
                     }
                 }
             }
